@@ -197,7 +197,7 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
                                         if (!userKeys2Save.Exists(o => o.KeyType == KeyTypeEnum.Organization && o.Key == m.CompanyCode && o.UserCode == m.UserCode))
                                         {
                                             var checkIfCompanyUserKeyExists = UserKey.Repository.CompanyUserKeyExists(m.CompanyCode, m.UserCode);
-                                            if (checkIfCompanyUserKeyExists == null || checkIfCompanyUserKeyExists.Exist.GetValueOrDefault())
+                                            if (checkIfCompanyUserKeyExists == null || !checkIfCompanyUserKeyExists.Exist.GetValueOrDefault())
                                             {
                                                 var compUCode = UserRef.CreateCompanyUserKey(m.UserCode, m.CompanyCode);
                                                 userKeys2Save.Add(compUCode);

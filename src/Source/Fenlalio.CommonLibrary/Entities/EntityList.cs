@@ -1,0 +1,11 @@
+namespace Fenlalio.CommonLibrary.Entities
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Entities read together.
+    /// </summary>
+    public class EntityList<T> : List<T>
+    {
+    }
+}

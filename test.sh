@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Runs all tests, first readying PostgreSQL and the databases as needed (only that with --setup).
+set -e
+cd "$(dirname "$0")"
+command -v pg_ctlcluster >/dev/null || (apt-get update && apt-get install -y postgresql)
+pg_ctlcluster 15 main start 2>/dev/null || true
+su postgres -c "psql -qc \"ALTER USER postgres PASSWORD 'postgres'\""
+for db in marketplace marketplace_test; do
+    su postgres -c "createdb $db" 2>/dev/null && su postgres -c "psql -q -d $db" < src/Source/AlneDex.Entities.Marketplace/Marketplace.sql
+done
+[ "$1" = --setup ] || dotnet test src/Tests/AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater.Tests
