@@ -1,7 +1,6 @@
 namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater.Tests
 {
     using System;
-    using System.Collections.Generic;
     using System.IO;
     using System.Linq;
     using System.Net;
