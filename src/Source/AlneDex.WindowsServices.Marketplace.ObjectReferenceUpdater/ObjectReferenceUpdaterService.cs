@@ -207,7 +207,8 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
                                         var ownComp = companies2Save.FirstOrDefault(o => o.Code == m.CompanyCode);
                                         if (ownComp == null)
                                             ownComp = CompanyRef.Repository.GetCompanyRefByCode(m.CompanyCode);
-                                        this.AddUserToRootBusinessUnit(user, ownComp, ref buss2Save);
+                                        if (ownComp != null)
+                                            this.AddUserToRootBusinessUnit(user, ownComp, ref buss2Save);
 
                                         var userFound = users2Save.Find(o => o.Code == m.UserCode);
                                         if (userFound != null)

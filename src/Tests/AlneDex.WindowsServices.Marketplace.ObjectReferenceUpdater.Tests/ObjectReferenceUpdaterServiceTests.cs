@@ -81,10 +81,11 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater.Tests
             {
                 new { UserCode = "U1", CompanyCode = "C1", State = "Active", VersionDate = Recent },
                 new { UserCode = "U2", CompanyCode = "C1", State = "Deleted", VersionDate = Recent },
-                new { UserCode = "U3", CompanyCode = "C1", State = "Suspended", VersionDate = Recent }
+                new { UserCode = "U3", CompanyCode = "C1", State = "Suspended", VersionDate = Recent },
+                new { UserCode = "U3", CompanyCode = "C9", State = "Active", VersionDate = Recent }
             });
 
-            Assert.Equal("U1", Assert.Single(DataAccess.Query<UserKey>("SELECT * FROM \"UserKey\"")).UserCode);
+            Assert.Equal(new[] { "C1U1", "C9U3" }, DataAccess.Query<UserKey>("SELECT * FROM \"UserKey\" ORDER BY 2").Select(k => k.Key + k.UserCode));
             var root = Assert.Single(BusinessUnit.Repository.GetBusinessUnitRootByCompanyCode("C1"));
             Assert.Equal((1, 1L), (root.NumOfUsers, root.UsersIds.Single()));
             var grandchild = root.ChildBusinessUnits.Single().ChildBusinessUnits.Single();

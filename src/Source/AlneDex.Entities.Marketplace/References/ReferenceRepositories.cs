@@ -57,7 +57,7 @@ namespace AlneDex.Entities.Marketplace.References
     {
         public EntityList<ContractNoticeRef> GetContractNoticeRefsByUniqueIdentifiers(StringListDataRecord uniqueIdentifiers)
         {
-            return this.Where("\"UniqueIdentifier\" = ANY($1)", uniqueIdentifiers.Values);
+            return this.Where("\"UniqueIdentifier\" = ANY($1)", uniqueIdentifiers);
         }
     }
 

@@ -76,7 +76,7 @@ namespace Fenlalio.CommonLibrary.Entities
         }
 
         /// <summary>
-        /// The command with the values as $1, $2...; enums as int, objects as JSON.
+        /// The command with the values as $1, $2...; enums as int, string lists as text[], other objects as JSON.
         /// </summary>
         private static NpgsqlCommand Command(NpgsqlConnection connection, string sql, object[] values)
         {
@@ -86,6 +86,8 @@ namespace Fenlalio.CommonLibrary.Entities
                 var parameter = new NpgsqlParameter { Value = value ?? DBNull.Value };
                 if (value is Enum)
                     parameter.Value = Convert.ToInt32(value);
+                else if (value is Common.StringListDataRecord record)
+                    parameter.Value = record.Values;
                 else if (value != null && value.GetType().IsClass && !(value is string) && !(value is IEnumerable))
                     parameter.Value = JsonSerializer.Serialize(value);
                 command.Parameters.Add(parameter);
