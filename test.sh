@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Runs all tests, first readying PostgreSQL and the databases as needed (only that with --setup).
+# Readies PostgreSQL and the databases, then runs the tests (not with --setup).
 set -e
 cd "$(dirname "$0")"
 command -v pg_ctlcluster >/dev/null || (apt-get update && apt-get install -y postgresql)

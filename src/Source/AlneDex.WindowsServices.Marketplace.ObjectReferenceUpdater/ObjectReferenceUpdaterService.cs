@@ -189,7 +189,7 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
                             var allUsers = UserRef.Repository.GetUserRefsByCode(membList.Select(o => o.UserCode).ToList());
                             foreach (var m in membList)
                             {
-                                var user = allUsers.FirstOrDefault(o => o.UserCode == m.UserCode);
+                                var user = users2Save.Find(o => o.Code == m.UserCode) ?? allUsers.FirstOrDefault(o => o.UserCode == m.UserCode);
                                 if (user != null)
                                 {
                                     if (m.State == MembershipStateDataContract.Active)

@@ -77,7 +77,7 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater.Tests
             new BusinessUnit { UniqueIdentifier = "K", ParentUniqueIdentifier = "R", ParentCompanyCode = "C1" }.Persist();
             new BusinessUnit { UniqueIdentifier = "G", ParentUniqueIdentifier = "K", ParentCompanyCode = "C1", UsersIds = { 2 }, NumOfUsers = 1 }.Persist();
             UserKey.Repository.Save(new[] { UserRef.CreateCompanyUserKey("U2", "C1"), new UserKey { KeyType = KeyTypeEnum.BusinessUnit, Key = "G", UserCode = "U2" } });
-            this.Run(memberships: new object[]
+            this.Run(users: new[] { new { Code = "U1", CAT = "New", VersionDate = Recent } }, memberships: new object[]
             {
                 new { UserCode = "U1", CompanyCode = "C1", State = "Active", VersionDate = Recent },
                 new { UserCode = "U2", CompanyCode = "C1", State = "Deleted", VersionDate = Recent },
@@ -87,7 +87,7 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater.Tests
 
             Assert.Equal(new[] { "C1U1", "C9U3" }, DataAccess.Query<UserKey>("SELECT * FROM \"UserKey\" ORDER BY 2").Select(k => k.Key + k.UserCode));
             var root = Assert.Single(BusinessUnit.Repository.GetBusinessUnitRootByCompanyCode("C1"));
-            Assert.Equal((1, 1L), (root.NumOfUsers, root.UsersIds.Single()));
+            Assert.Equal((1, 1L, "New"), (root.NumOfUsers, root.UsersIds.Single(), Users("U1")[0].CAT));
             var grandchild = root.ChildBusinessUnits.Single().ChildBusinessUnits.Single();
             Assert.Equal((0, 0), (grandchild.NumOfUsers, grandchild.UsersIds.Count));
         }

@@ -76,7 +76,7 @@ namespace Fenlalio.CommonLibrary.Entities
         }
 
         /// <summary>
-        /// The command with the values as $1, $2...; enums as int, string lists as text[], other objects as JSON.
+        /// The command with the values as $1, $2...; enums as int, string lists as text[], objects as JSON.
         /// </summary>
         private static NpgsqlCommand Command(NpgsqlConnection connection, string sql, object[] values)
         {
