@@ -41,11 +41,10 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
         /// </summary>
         protected override void ExecuteInternal()
         {
-            string origin = string.Format("ObjectReferenceUpdaterService");
+            string origin = "ObjectReferenceUpdaterService";
             ApplicationInfo appInfo = new ApplicationInfo { ClientApplicationName = CommonSettings.ApplicationName, ClientApplicationDateTime = DateTime.UtcNow };
             using (var bt = new BusinessTransaction(origin, appInfo, new SessionInfo { ResponsibleUser = CommonSettings.SystemUserCode, LoggedCompanyCode = CommonSettings.SystemCompanyCode }))
             {
-                bt.ShouldCreateLog = false;
                 bt.ShouldCreateLog = false;
                 var lastUpdate = ObjectReferenceUpdateLog.Repository.GetLatestObjectRefUpdateLog();
                 if (lastUpdate == null)
