@@ -365,14 +365,13 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
         /// <returns>DeleteUserKeyByParamsQueryParameters</returns>
         private DeleteUserKeyByParamsQueryParameters CreateUserKeyDelete(KeyTypeEnum keyType, string ownerCode, string userCode)
         {
-            var userKeyDelete = new DeleteUserKeyByParamsQueryParameters
+            return new DeleteUserKeyByParamsQueryParameters
                                 {
                                     Type = keyType,
                                     Company = ownerCode,
                                     UCode = userCode,
                                     isAppKey = false
                                 };
-            return userKeyDelete;
         }
 
         /// <summary>
@@ -444,7 +443,6 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
         /// <returns>GetObjectReferenceByVersionDateResponseMessage</returns>
         private static GetObjectReferenceByVersionDateResponseMessage GetObjectsFromCommunity(DateTime from, DateTime to, int? companiesStartIdx, int? usersStartIdx, int? membershipsStartIdx, int? noticesStartIdx)
         {
-            GetObjectReferenceByVersionDateResponseMessage result = null;
             using (var client = new CommonServiceClient())
             {
                 var requestMessage = new GetObjectReferenceByVersionDateRequestMessage(new RequestMessageInfo
@@ -460,10 +458,8 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
                 requestMessage.StartIndexUsers = usersStartIdx;
                 requestMessage.StartIndexMemberships = membershipsStartIdx;
                 requestMessage.StartIndexContractNotice = noticesStartIdx;
-                result = client.GetObjectReferenceByVersionDate(requestMessage);
+                return client.GetObjectReferenceByVersionDate(requestMessage);
             }
-            return result;
-
         }
 
         public static T ParseEnum<T>(string value)
