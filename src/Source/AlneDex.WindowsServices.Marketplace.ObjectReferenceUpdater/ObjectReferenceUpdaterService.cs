@@ -198,8 +198,8 @@ namespace AlneDex.WindowsServices.Marketplace.ObjectReferenceUpdater
                                             var checkIfCompanyUserKeyExists = UserKey.Repository.CompanyUserKeyExists(m.CompanyCode, m.UserCode);
                                             if (checkIfCompanyUserKeyExists == null || !checkIfCompanyUserKeyExists.Exist.GetValueOrDefault())
                                             {
-                                                var compUCode = UserRef.CreateCompanyUserKey(m.UserCode, m.CompanyCode);
-                                                userKeys2Save.Add(compUCode);
+                                                var companyUserKey = UserRef.CreateCompanyUserKey(m.UserCode, m.CompanyCode);
+                                                userKeys2Save.Add(companyUserKey);
                                             }
                                         }
 
